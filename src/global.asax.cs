@@ -53,6 +53,14 @@ namespace Transactions
 		{
 
 		}
+
+		#region Web Form Designer generated code
+		
+		private void InitializeComponent()
+		{
+		}
+
+		#endregion
 			
 	}
 }

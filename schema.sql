@@ -1,0 +1,1 @@
+create table TestTransactions(Value varchar(50));
